@@ -166,6 +166,14 @@ namespace NorraTro
         void GetThumbnail(uint squareLength, out IntPtr hBitmap, out uint bitmapType);
     }
 
+    [ComVisible(true)]
+    [Guid("b824b49d-22ac-4161-ac8a-9916e8fa3f7f")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    public interface IInitializeWithStream
+    {
+        void Initialize(IStream stream, uint grfMode);
+    }
+
 
     public enum WTS_ALPHATYPE
     {
