@@ -81,11 +81,11 @@ namespace NorraTro
             System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pointer);
 
             string _tempFile = System.IO.Path.GetTempFileName();
-            string tempfilespolettato = System.IO.Path.ChangeExtension(_tempFile, "dxf");
-            System.IO.File.WriteAllBytes(tempfilespolettato, array);
+            string dxfTempFile = System.IO.Path.ChangeExtension(_tempFile, "dxf");
+            System.IO.File.WriteAllBytes(dxfTempFile, array);
             System.IO.File.Delete(_tempFile);
 
-            return tempfilespolettato;
+            return dxfTempFile;
 
         }
         protected static System.Drawing.Image CreateImageFromFile(string dxfFile, int width, int height, bool orientation, bool leftRight, bool upDown, double rotate)
@@ -107,10 +107,10 @@ namespace NorraTro
             bitmap.MakeTransparent(color);
 
 
-            Image backpolettato = (Image)Resource1.ResourceManager.GetObject("BACKGROUND_GRIGIO_256");
-            new Bitmap(backpolettato, 256, 256);
+            Image background = (Image)Resource1.ResourceManager.GetObject("BACKGROUND_GRIGIO_256");
+            new Bitmap(background, 256, 256);
 
-            Graphics g = Graphics.FromImage(backpolettato);
+            Graphics g = Graphics.FromImage(background);
 
             g.DrawImage(bitmap, 0, 0);
 
@@ -118,15 +118,15 @@ namespace NorraTro
             bool cmFPPRO = ComeFromFPPRO(dxfFile);
 
             string foreGround = cmFPPRO ? "FOREGROUND_FPPRO_256" : "FOREGROUND_256";
-            Image foregrouUp = (Image)Resource1.ResourceManager.GetObject(foreGround);
+            Image foregroundImage = (Image)Resource1.ResourceManager.GetObject(foreGround);
 
-            Bitmap MyforegrouUp = new Bitmap(foregrouUp, 256, 256);
-            Color _c = MyforegrouUp.GetPixel(1, 1);
-            MyforegrouUp.MakeTransparent(_c);
+            Bitmap foregroundBitmap = new Bitmap(foregroundImage, 256, 256);
+            Color _c = foregroundBitmap.GetPixel(1, 1);
+            foregroundBitmap.MakeTransparent(_c);
 
-            g.DrawImage(MyforegrouUp, 0, 0);
+            g.DrawImage(foregroundBitmap, 0, 0);
 
-            return backpolettato;
+            return background;
         }
         protected static bool ComeFromFPPRO(string dxfFile)
         {
